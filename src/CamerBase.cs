@@ -1,6 +1,5 @@
 using HalconDotNet;
 using Kintai.VisionCore;
-using Ookii.Dialogs.WinForms;
 using QT.AlgorithmWindow;
 using System;
 using System.Collections.Concurrent;
@@ -154,6 +153,55 @@ namespace ZenviNo
         private static ConcurrentQueue<Imagee> queue = new ConcurrentQueue<Imagee>();
         //  保存图片的开关
         internal bool SaveImage = false;
+        /// <summary>
+        /// 图像源
+        /// </summary>
+        public ImageSourceMode imageSourceMode = ImageSourceMode.照片;
+        /// <summary>
+        /// 采集设备（DeviceName 与 SearchCamer 赋值）
+        /// </summary>
+        [NonSerialized]
+        internal AcqDevice m_AcqDevice;
+        /// <summary>
+        /// 采图方式（传给 CaptureImage）
+        /// </summary>
+        public bool AutoCamer = false;
+        /// <summary>
+        /// 布匹方式宽度缩放
+        /// </summary>
+        public double swidth = 1;
+        /// <summary>
+        /// 布匹方式高度缩放
+        /// </summary>
+        public double sheight = 1;
+        /// <summary>
+        /// 布匹方式深度图最小值
+        /// </summary>
+        public double s_min = 0;
+        /// <summary>
+        /// 布匹方式深度图最大值
+        /// </summary>
+        public double s_max = 255;
+        /// <summary>
+        /// 布匹方式 X 比例
+        /// </summary>
+        public double scaleX = 1;
+        /// <summary>
+        /// 布匹方式 Y 比例
+        /// </summary>
+        public double scaleY = 1;
+        /// <summary>
+        /// 布匹方式 Z 比例
+        /// </summary>
+        public double scaleZ = 1;
+        /// <summary>
+        /// 为 false 时，解决方案运行中在主图像窗口显示图像
+        /// </summary>
+        public bool Showimimage = false;
+        /// <summary>
+        /// 设置窗口的操作
+        /// </summary>
+        internal Operatetool operatetool = new Operatetool();
         #region 执行方法
         /// <summary>
         /// Resolves the device again on every camera run, because the device list can change after
@@ -328,7 +376,7 @@ namespace ZenviNo
 
             string[] files = Directory.GetFiles(path);
             int fileCount = files.Length;
-            if (fileCount != MaxQueueSize)
+            if (fileCount != MaxQueue)
             {
                 UI_Out.M_instance.Output("丢图", Color.Red);
             }
@@ -683,10 +731,16 @@ namespace ZenviNo
                                     {
                                         if (image != null && image.IsInitialized())
                                         {
-                                            // Unlike the single-file branch, this path does not
-                                            // replace zero factors with 1.
+                                            // As in the single-file branch, a zero factor is
+                                            // treated as 1.
                                             if (Copen3s)
+                                            {
+                                                if (swidth == 0)
+                                                    swidth = 1;
+                                                if (sheight == 0)
+                                                    sheight = 1;
                                                 image = image.ZoomImageFactor(swidth, sheight, "bilinear");
+                                            }
                                             HImage = HImageEX.Instance(image.Clone());
                                             if (this.Distrocalibcheck)
                                             {
@@ -804,8 +858,9 @@ namespace ZenviNo
                 if (this.image != null && this.image.IsInitialized())
                 {
                     // HALCON returns width first and height second, so Row holds the width and
-                    // Column holds the height. The centre uses integer division. Example: a 1280 x
-                    // 1024 image gives 640 and 512, and an odd width of 1281 also gives 640.
+                    // Column holds the height. The centre row is half the height and the centre
+                    // column half the width, by integer division. Example: a 1280 x 1024 image
+                    // gives row 512 and column 640, and an odd width of 1281 also gives 640.
                     image.GetImageSize(out var Row, out var Column);
                     if (commonResult == null) commonResult = new CommonResult();
                     commonResult.ProjectId = ModuleParam.ProjectID;
@@ -822,9 +877,9 @@ namespace ZenviNo
                     //添加图像高度输出
                     AddOutPutParam("图像高度", DataType.整数.ToString(), Column);
                     //添加中心X坐标
-                    AddOutPutParam("图像中心行坐标", DataType.小数.ToString(), Row / 2);
+                    AddOutPutParam("图像中心行坐标", DataType.小数.ToString(), Column / 2);
                     //添加中心Y坐标
-                    AddOutPutParam("图像中心列坐标", DataType.小数.ToString(), Column / 2);
+                    AddOutPutParam("图像中心列坐标", DataType.小数.ToString(), Row / 2);
                     // Publishes the whole folder list, not just the current file. It stays empty
                     // in camera mode unless a folder was loaded before.
                     AddOutPutParam("图像路径", DataType.文件路径.ToString(), L_imageFiles);
@@ -857,6 +912,21 @@ namespace ZenviNo
 
         }
         #endregion
+    }
+
+    /// <summary>
+    /// 图像源
+    /// </summary>
+    public enum ImageSourceMode { 采集卡, 照片, 照片路径 }
+
+    /// <summary>
+    /// 待保存的图像
+    /// </summary>
+    public class Imagee
+    {
+        public HObject image;
+        public string format;
+        public string fileName;
     }
 
     [Serializable()]
