@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using System.Windows.Forms;
 using ZenviNo;
 
@@ -61,5 +62,7 @@ static class Program
                 }
             }
         }
+        // A platform goes on running; give the background save of the last batch time to finish.
+        Thread.Sleep(1000);
     }
 }
