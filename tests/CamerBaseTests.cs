@@ -39,12 +39,12 @@ public class CamerBaseTests : IDisposable
         Directory.Delete(folder, true);
     }
 
-    private string WriteImage(string name, int width, int height, int gray = 200)
+    private string WriteImage(string name, int width, int height)
     {
         string path = Path.Combine(folder, name);
         using (var bitmap = new Bitmap(width, height))
         {
-            using (var graphics = Graphics.FromImage(bitmap)) graphics.Clear(Color.FromArgb(gray, gray, gray));
+            using (var graphics = Graphics.FromImage(bitmap)) graphics.Clear(Color.Gray);
             using (var stream = File.Create(path)) bitmap.Save(stream, ImageFormat.Png);
         }
         return path;
