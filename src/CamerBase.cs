@@ -139,7 +139,7 @@ namespace ZenviNo
         //表示当前解决方案所引用的图像文件列表。
 
         [NonSerialized]
-        internal static int MaxQueueSize = 0;
+        internal int MaxQueueSize = 0;
         [NonSerialized]
         internal Cthread unitCell;
         [NonSerialized]
@@ -465,40 +465,48 @@ namespace ZenviNo
                                 return false;
                             }
                             // The module's own exposure and gain apply only for this capture. The
-                            // device values saved by SearchCamer are put back below, so other
-                            // modules sharing the camera keep their settings.
+                            // device values saved by SearchCamer are put back below, also when the
+                            // capture fails, so other modules sharing the camera keep their settings.
                             if (this.Usumodeldata)
                             {
                                 this.m_AcqDevice.SetExposureTime(this.ExposureTime);
                                 this.m_AcqDevice.SetGain(this.GainTime);
                             }
-                            // The reset must come before triggering. Otherwise a signal left over
-                            // from an earlier frame would let WaitOne return at once and pick up
-                            // the previous m_Image.
-                            this.m_AcqDevice.eventWait.Reset();
-                            if (this.m_AcqDevice.CaptureImage(AutoCamer) == false)//采图
-
+                            try
                             {
-                                UI_Out.M_instance.OutputMsg("触发失败", Color.Red);
-                                return false;
+                                // The reset must come before triggering. Otherwise a signal left over
+                                // from an earlier frame would let WaitOne return at once and pick up
+                                // the previous m_Image.
+                                this.m_AcqDevice.eventWait.Reset();
+                                if (this.m_AcqDevice.CaptureImage(AutoCamer) == false)//采图
+
+                                {
+                                    UI_Out.M_instance.OutputMsg("触发失败", Color.Red);
+                                    return false;
+                                }
+                                // Waits at most 5 s for the device to signal a frame.
+                                if (!this.m_AcqDevice.eventWait.WaitOne(5000))
+                                {
+                                    UI_Out.M_instance.OutputMsg("采图超时", Color.Red);
+                                    return false;
+                                }
+                                this.image = this.m_AcqDevice.m_Image;
+                                // The copy goes to the save queue, so the background writer owns an
+                                // image that is separate from the one passed on to later tools.
+                                if (this.SaveImage && Saveimg)
+                                {
+                                    HObject copy = image.CopyImage();//数据拷贝，用作数据保存
+
+                                    EnqueueImageForSavingAsync(copy, imageSavePath);
+                                }
                             }
-                            // Blocks with no timeout until the device signals a frame.
-                            this.m_AcqDevice.eventWait.WaitOne();
-                            this.image = this.m_AcqDevice.m_Image;
-                            // The copy goes to the save queue, so the background writer owns an
-                            // image that is separate from the one passed on to later tools.
-                            HObject copy = image.CopyImage();//数据拷贝，用作数据保存
-                            if (this.SaveImage && Saveimg)
+                            finally
                             {
-
-                                EnqueueImageForSavingAsync(copy, imageSavePath);
-                            }
-
-
-                            if (this.Usumodeldata)
-                            {
-                                this.m_AcqDevice.SetExposureTime(this.c_ExposureTime);
-                                this.m_AcqDevice.SetGain(this.c_GainTime);
+                                if (this.Usumodeldata)
+                                {
+                                    this.m_AcqDevice.SetExposureTime(this.c_ExposureTime);
+                                    this.m_AcqDevice.SetGain(this.c_GainTime);
+                                }
                             }
                             try
                             {
@@ -552,6 +560,7 @@ namespace ZenviNo
 
                                 Log.SaveError(ex);
                                 UI_Out.M_instance.Output("图像拷贝失败！", Color.Red);
+                                return false;
 
                             }
 
@@ -648,6 +657,7 @@ namespace ZenviNo
 
                                         Log.SaveError(ex);
                                         UI_Out.M_instance.Output("图像拷贝失败！", Color.Red);
+                                        return false;
 
                                     }
 
@@ -788,6 +798,7 @@ namespace ZenviNo
 
                                         Log.SaveError(ex);
                                         UI_Out.M_instance.Output("图像拷贝失败！", Color.Red);
+                                        return false;
 
                                     }
 

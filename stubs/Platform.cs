@@ -153,13 +153,16 @@ namespace Kintai.VisionCore
             {
                 // Gain in dB; 3000 us at 0 dB gives level 75.
                 float level = (float)(m_ExposeTime / 40 * Math.Pow(10, m_Gain / 20));
+                // The exposure takes its time; a camera disconnected by then sends no frame.
+                Thread.Sleep((int)(m_ExposeTime / 1000));
+                if (!m_bConnected) return;
                 var pixels = new float[Width * Height];
                 for (int i = 0; i < pixels.Length; i++) pixels[i] = Is3D ? level : Math.Min(255, level);
                 var frame = new HImage();
                 frame.Set(Width, Height, 1, Is3D ? "real" : "byte", pixels);
                 m_Image = frame;
                 eventWait.Set();
-            }).Start();
+            }) { IsBackground = true }.Start();
             return true;
         }
     }

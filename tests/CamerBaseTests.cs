@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using ZenviNo;
 
@@ -232,6 +233,17 @@ public class CamerBaseTests : IDisposable
         using (var frame = new Bitmap(stream))
             Assert.Equal(100, frame.GetPixel(0, 0).R);
         Assert.Equal(new[] { 3000.0, 0.0 }, new[] { device.m_ExposeTime, device.m_Gain });
+
+        // The camera disconnects during a 1 s exposure and sends no frame.
+        module.ExposureTime = 1000000;
+        var run = Task.Run(() => Run());
+        while (device.m_ExposeTime != 1000000) Thread.Sleep(1);
+        Thread.Sleep(100);
+        device.m_bConnected = false;
+        Assert.True(run.Wait(15000));
+        Assert.False(run.Result);
+        Assert.Contains("采图超时", output.ToString());
+        Assert.Equal(new[] { 3000.0, 0.0 }, new[] { device.m_ExposeTime, device.m_Gain });
     }
 
     [Fact]
@@ -243,8 +255,13 @@ public class CamerBaseTests : IDisposable
         ToolBase.MaxQueue = 3;
         string saveFolder = CamerBasedll.imageSavePath;
         foreach (string file in Directory.GetFiles(saveFolder)) File.Delete(file);
+        // A second saving module on the same camera keeps its own count.
+        var other = new CamerBasedll { imageSourceMode = ImageSourceMode.采集卡, DeviceName = "相机1", SaveImage = true };
+        job.L_toolList.Add(other);
 
-        for (int i = 0; i < 3; i++) Assert.True(Run());
+        Assert.True(Run());
+        Assert.True(other.ExeModule());
+        for (int i = 0; i < 2; i++) Assert.True(Run());
         for (int wait = 0; wait < 100 && Directory.GetFiles(saveFolder).Length < 3; wait++) Thread.Sleep(50);
         Thread.Sleep(500);
 
