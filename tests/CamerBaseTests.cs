@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
-using System.Threading.Tasks;
 using Xunit;
 using ZenviNo;
 
@@ -236,12 +235,14 @@ public class CamerBaseTests : IDisposable
 
         // The camera disconnects during a 1 s exposure and sends no frame.
         module.ExposureTime = 1000000;
-        var run = Task.Run(() => Run());
+        bool result = true;
+        var run = new Thread(() => result = Run());
+        run.Start();
         while (device.m_ExposeTime != 1000000) Thread.Sleep(1);
         Thread.Sleep(100);
         device.m_bConnected = false;
-        Assert.True(run.Wait(15000));
-        Assert.False(run.Result);
+        Assert.True(run.Join(15000));
+        Assert.False(result);
         Assert.Contains("采图超时", output.ToString());
         Assert.Equal(new[] { 3000.0, 0.0 }, new[] { device.m_ExposeTime, device.m_Gain });
     }
