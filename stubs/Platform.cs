@@ -126,9 +126,9 @@ namespace Kintai.VisionCore
     }
 
     /// <summary>
-    /// Stand-in for a camera. A capture makes a frame on another thread, as a camera's callback
-    /// would: Width x Height, its gray level rising with exposure and gain, a "real" depth frame
-    /// when Is3D is set.
+    /// Stand-in for a camera. A capture makes a frame on another thread after the exposure time, as
+    /// a camera's callback would: Width x Height, its gray level rising with exposure and gain, a
+    /// "real" depth frame when Is3D is set; none when the camera was disconnected by then.
     /// </summary>
     public class AcqDevice
     {
@@ -153,7 +153,6 @@ namespace Kintai.VisionCore
             {
                 // Gain in dB; 3000 us at 0 dB gives level 75.
                 float level = (float)(m_ExposeTime / 40 * Math.Pow(10, m_Gain / 20));
-                // The exposure takes its time; a camera disconnected by then sends no frame.
                 Thread.Sleep((int)(m_ExposeTime / 1000));
                 if (!m_bConnected) return;
                 var pixels = new float[Width * Height];
