@@ -139,7 +139,7 @@ namespace ZenviNo
         //表示当前解决方案所引用的图像文件列表。
 
         [NonSerialized]
-        internal int MaxQueueSize = 0;
+        internal int cachedImageCount = 0;
         [NonSerialized]
         internal Cthread unitCell;
         [NonSerialized]
@@ -150,7 +150,7 @@ namespace ZenviNo
         /// 队列
         /// </summary>
         [NonSerialized]
-        private static ConcurrentQueue<Imagee> queue = new ConcurrentQueue<Imagee>();
+        private static ConcurrentQueue<ImageToSave> queue = new ConcurrentQueue<ImageToSave>();
         //  保存图片的开关
         internal bool SaveImage = false;
         /// <summary>
@@ -309,8 +309,8 @@ namespace ZenviNo
         {
 
             imageCache.Add(image);
-            MaxQueueSize = MaxQueueSize + 1;
-            if (MaxQueueSize < MaxQueue)
+            cachedImageCount = cachedImageCount + 1;
+            if (cachedImageCount < MaxQueue)
             {
                 return;
             }
@@ -335,16 +335,16 @@ namespace ZenviNo
                 // The incoming fileName argument is replaced here. The name comes only from
                 // imageSavePath, Beforimgstr and the position within the batch.
                 fileName = imageSavePath + "\\" + Beforimgstr + i.ToString() + "_0.jpg";
-                Imagee imga = new Imagee();
-                imga.image = img;
-                imga.format = "jpg";
-                imga.fileName = fileName;
-                queue.Enqueue(imga);
+                ImageToSave item = new ImageToSave();
+                item.image = img;
+                item.format = "jpg";
+                item.fileName = fileName;
+                queue.Enqueue(item);
                 i++;
             }
             // 启动异步保存
-            ThreadPool.QueueUserWorkItem(_ => SaveImageD());
-            MaxQueueSize = 0;
+            ThreadPool.QueueUserWorkItem(_ => SaveQueuedImages());
+            cachedImageCount = 0;
             imageCache.Clear();
 
         }
@@ -355,8 +355,8 @@ namespace ZenviNo
         /// </summary>
         public void ClearQueue()
         {
-            Imagee imagess;
-            while (queue.TryDequeue(out imagess)) ; // 使用循环，直到队列为空  
+            ImageToSave item;
+            while (queue.TryDequeue(out item)) ; // 使用循环，直到队列为空  
             if (imageCache.Count > 0)
             {
                 imageCache.Clear();
@@ -366,7 +366,7 @@ namespace ZenviNo
         /// 检测文件数量
         /// </summary>
         /// <param name="path"></param>
-        private static void CheckDireCtory(string path)
+        private static void CheckDirectory(string path)
         {
             if (!Directory.Exists(path))
             {
@@ -392,7 +392,7 @@ namespace ZenviNo
         /// with a missing format, file name or uninitialized image are skipped silently. The first
         /// write error stops the loop and is logged, and the remaining entries stay queued.
         /// </summary>
-        private static void SaveImageD()
+        private static void SaveQueuedImages()
         {
             try
             {
@@ -401,8 +401,8 @@ namespace ZenviNo
 
                     // TryDequeue can still fail after the Count check if another save thread took
                     // the item, so the loop ends then instead of blocking.
-                    bool parsesuccess = queue.TryDequeue(out Imagee result);
-                    if (!parsesuccess)
+                    bool dequeued = queue.TryDequeue(out ImageToSave result);
+                    if (!dequeued)
                     {
                         return;
                     }
@@ -413,7 +413,7 @@ namespace ZenviNo
                     }
 
                 }
-                CheckDireCtory(imageSavePath);
+                CheckDirectory(imageSavePath);
             }
             catch (Exception ex)
             {
@@ -916,9 +916,9 @@ namespace ZenviNo
         [OnDeserialized]
         internal void OnDeserializedMethod(StreamingContext context)
         {
-            queue = new ConcurrentQueue<Imagee>();
+            queue = new ConcurrentQueue<ImageToSave>();
             imageCache = new List<HObject>();
-            MaxQueueSize = 0;
+            cachedImageCount = 0;
             this.unitCell = this.GetJoeName();
 
         }
@@ -933,7 +933,7 @@ namespace ZenviNo
     /// <summary>
     /// 待保存的图像
     /// </summary>
-    public class Imagee
+    public class ImageToSave
     {
         public HObject image;
         public string format;
