@@ -951,7 +951,7 @@ namespace ZenviNo
         /// image is read, so an unreadable file still becomes imagePath but is not displayed. Gray
         /// conversion applies only to 3-channel images.
         /// </summary>
-        internal void selectpath(CamerBasedll camerbased)
+        internal void SelectImagePath(CamerBasedll camerbased)
         {
             try
             {
@@ -1078,7 +1078,7 @@ namespace ZenviNo
         /// 下一页
         /// </summary>
         /// <param name="camerbased"></param>
-        public void nextpart(CamerBasedll camerbased)
+        public void NextImage(CamerBasedll camerbased)
         {
             try
             {
@@ -1130,7 +1130,7 @@ namespace ZenviNo
         /// 上一页
         /// </summary>
         /// <param name="camerbased"></param>
-        public void lastpart(CamerBasedll camerbased)
+        public void PreviousImage(CamerBasedll camerbased)
         {
             try
             {

@@ -70,13 +70,13 @@ namespace ZenviNo
             camerBase.Distorcalibmodel = tbx_Distorcalibmodel.Text;
         }
 
-        private void btn_selectImage_Click(object sender, EventArgs e) => camerBase.operatetool.selectpath(camerBase);
+        private void btn_selectImage_Click(object sender, EventArgs e) => camerBase.operatetool.SelectImagePath(camerBase);
 
         private void btn_selectDirectory_Click(object sender, EventArgs e) => camerBase.operatetool.SelectImageDirectory(camerBase);
 
-        private void btn_last_Click(object sender, EventArgs e) => camerBase.operatetool.lastpart(camerBase);
+        private void btn_last_Click(object sender, EventArgs e) => camerBase.operatetool.PreviousImage(camerBase);
 
-        private void btn_next_Click(object sender, EventArgs e) => camerBase.operatetool.nextpart(camerBase);
+        private void btn_next_Click(object sender, EventArgs e) => camerBase.operatetool.NextImage(camerBase);
 
         /// <summary>
         /// 执行：与流程运行的是同一个模块

@@ -188,12 +188,12 @@ public class CamerBaseTests : IDisposable
         module.L_imageFiles = new List<string> { WriteImage("a.png", 2, 2), WriteImage("b.png", 2, 2), WriteImage("c.png", 2, 2) };
         var window = UI_CamerBase.Instance;
 
-        module.operatetool.lastpart(module);
+        module.operatetool.PreviousImage(module);
         Assert.Equal(2, module.currentImageIndex);
         Assert.Equal("c.png", window.lbl_imageName.Text);
         Assert.Equal("3张", window.lbl_imageNum.Text);
 
-        module.operatetool.nextpart(module);
+        module.operatetool.NextImage(module);
         Assert.Equal(0, module.currentImageIndex);
         Assert.Equal("a.png", window.lbl_imageName.Text);
     }
