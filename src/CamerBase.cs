@@ -536,8 +536,8 @@ namespace ZenviNo
                                     if (this.Distrocalibcheck)
                                     {
                                         this.HImage.Distorcalibmodel = this.Distorcalibmodel;
-                                        var unitCells = Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text);
-                                        foreach (ToolBase tool in unitCells.L_toolList)
+                                        var job = Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text);
+                                        foreach (ToolBase tool in job.L_toolList)
                                         {
                                             if (tool.ModuleParam.ModuleName == this.Distorcalibmodel && tool.ModuleParam.IsUse)
                                             {
@@ -609,8 +609,8 @@ namespace ZenviNo
                                             if (this.Distrocalibcheck)
                                             {
                                                 this.HImage.Distorcalibmodel = this.Distorcalibmodel;
-                                                var unitCells = Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text);
-                                                foreach (ToolBase tool in unitCells.L_toolList)
+                                                var job = Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text);
+                                                foreach (ToolBase tool in job.L_toolList)
                                                 {
                                                     if (tool.ModuleParam.ModuleName == this.Distorcalibmodel && tool.ModuleParam.IsUse)
                                                     {
@@ -755,8 +755,8 @@ namespace ZenviNo
                                             if (this.Distrocalibcheck)
                                             {
                                                 this.HImage.Distorcalibmodel = this.Distorcalibmodel;
-                                                var unitCells = Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text);
-                                                foreach (ToolBase tool in unitCells.L_toolList)
+                                                var job = Cthread.FindJobByName(UI_Tool.M_instance.jobView.SelectedNode.Text);
+                                                foreach (ToolBase tool in job.L_toolList)
                                                 {
                                                     if (tool.ModuleParam.ModuleName == this.Distorcalibmodel && tool.ModuleParam.IsUse)
                                                     {
@@ -868,29 +868,29 @@ namespace ZenviNo
                 // only the run status is published.
                 if (this.image != null && this.image.IsInitialized())
                 {
-                    // HALCON returns width first and height second, so Row holds the width and
-                    // Column holds the height. The centre row is half the height and the centre
-                    // column half the width, by integer division. Example: a 1280 x 1024 image
-                    // gives row 512 and column 640, and an odd width of 1281 also gives 640.
-                    image.GetImageSize(out var Row, out var Column);
+                    // HALCON returns width first and height second. The centre row is half the
+                    // height and the centre column half the width, by integer division. Example:
+                    // a 1280 x 1024 image gives row 512 and column 640, and an odd width of 1281
+                    // also gives 640.
+                    image.GetImageSize(out var width, out var height);
                     if (commonResult == null) commonResult = new CommonResult();
                     commonResult.ProjectId = ModuleParam.ProjectID;
                     commonResult.Tooltype = ModuleParam.tooltype;
                     //初始化位置
-                    commonResult.Image_piX = Row / 2;
-                    commonResult.Image_piY = Column / 2;
+                    commonResult.Image_piX = width / 2;
+                    commonResult.Image_piY = height / 2;
                     ResultsList.Add(commonResult);
                     unitCell.ResultsDic[ModuleParam.ModuleName] = ResultsList;
                     //添加图像输出
                     AddOutPutParam("图像", DataType.图像.ToString(), HImage);
                     //添加图像宽度输出
-                    AddOutPutParam("图像宽度", DataType.整数.ToString(), Row);
+                    AddOutPutParam("图像宽度", DataType.整数.ToString(), width);
                     //添加图像高度输出
-                    AddOutPutParam("图像高度", DataType.整数.ToString(), Column);
-                    //添加中心X坐标
-                    AddOutPutParam("图像中心行坐标", DataType.小数.ToString(), Column / 2);
-                    //添加中心Y坐标
-                    AddOutPutParam("图像中心列坐标", DataType.小数.ToString(), Row / 2);
+                    AddOutPutParam("图像高度", DataType.整数.ToString(), height);
+                    //添加中心行坐标
+                    AddOutPutParam("图像中心行坐标", DataType.小数.ToString(), height / 2);
+                    //添加中心列坐标
+                    AddOutPutParam("图像中心列坐标", DataType.小数.ToString(), width / 2);
                     // Publishes the whole folder list, not just the current file. It stays empty
                     // in camera mode unless a folder was loaded before.
                     AddOutPutParam("图像路径", DataType.文件路径.ToString(), L_imageFiles);
