@@ -242,7 +242,7 @@ namespace ZenviNo
 
             foreach (FileInfo file in di.GetFiles())
             {
-                for (int i = 0; i < retryCount; i++) // 添加重试循环
+                for (int i = 0; i < retryCount; i++)
                 {
                     try
                     {
@@ -272,7 +272,7 @@ namespace ZenviNo
             {
 
 
-                for (int i = 0; i < retryCount; i++) // 添加重试循环
+                for (int i = 0; i < retryCount; i++)
                 {
                     try
                     {
@@ -309,7 +309,7 @@ namespace ZenviNo
         {
 
             imageCache.Add(image);
-            cachedImageCount = cachedImageCount + 1;
+            cachedImageCount++;
             if (cachedImageCount < MaxQueue)
             {
                 return;
@@ -329,7 +329,7 @@ namespace ZenviNo
             }
 
             int i = 0;
-            foreach (HObject img in imageCache.Take(imageCache.Count))
+            foreach (HObject img in imageCache)
             {
 
                 // The incoming fileName argument is replaced here. The name comes only from
@@ -355,8 +355,7 @@ namespace ZenviNo
         /// </summary>
         public void ClearQueue()
         {
-            ImageToSave item;
-            while (queue.TryDequeue(out item)) ; // 使用循环，直到队列为空  
+            while (queue.TryDequeue(out _)) ; // 使用循环，直到队列为空  
             if (imageCache.Count > 0)
             {
                 imageCache.Clear();
@@ -374,9 +373,7 @@ namespace ZenviNo
                 return;
             }
 
-            string[] files = Directory.GetFiles(path);
-            int fileCount = files.Length;
-            if (fileCount != MaxQueue)
+            if (Directory.GetFiles(path).Length != MaxQueue)
             {
                 UI_Out.M_instance.Output("丢图", Color.Red);
             }
@@ -697,7 +694,7 @@ namespace ZenviNo
                             {
                                 // The file list is rebuilt on every run, so files added to or
                                 // removed from the folder are picked up without reselecting it.
-                                string[] fileNames = new string[0];
+                                string[] fileNames;
                                 try
                                 {
                                     fileNames = Directory.GetFiles(this.imageDirectoryPath);
@@ -955,7 +952,7 @@ namespace ZenviNo
         {
             try
             {
-                HImageEX hImageEX = new HImageEX();
+                HImageEX hImageEX;
                 OpenFileDialog OpenImageDialog = new OpenFileDialog();
                 OpenImageDialog.Title = "请选择图像文件路径";
                 OpenImageDialog.Filter = "图像文件(*.*)|*.*|图像文件(*.png)|*.png|图像文件(*.jpg)|*.jpg|图像文件(*.tif)|*.tif|图像文件(*.tiff)|*.tiff";
@@ -963,7 +960,7 @@ namespace ZenviNo
                 {
                     camerbased.imagePath = OpenImageDialog.FileName;
                     UI_CamerBase.Instance.tbx_imagePath.Text = OpenImageDialog.FileName;
-                    HObject OContent = new HObject();
+                    HObject OContent;
                     try
                     {
                         HOperatorSet.ReadImage(out OContent, OpenImageDialog.FileName);
@@ -974,8 +971,7 @@ namespace ZenviNo
                                 HOperatorSet.Rgb1ToGray(OContent, out OContent);
                         }
                         hImageEX = HImageEX.Instance(OContent.Clone());
-                        HTuple type = new HTuple();
-                        HOperatorSet.GetImageType(OContent, out type);
+                        HOperatorSet.GetImageType(OContent, out HTuple type);
                         if ((string)type == "byte")
                         {
                             hImageEX.Format = Format.Mono;
@@ -1009,7 +1005,7 @@ namespace ZenviNo
         {
             try
             {
-                System.Windows.Forms.FolderBrowserDialog ImageDirectoryDialog = new System.Windows.Forms.FolderBrowserDialog();
+                FolderBrowserDialog ImageDirectoryDialog = new FolderBrowserDialog();
                 if (Directory.Exists(camerbased.imageDirectoryPath)) ImageDirectoryDialog.SelectedPath = camerbased.imageDirectoryPath;
                 ImageDirectoryDialog.Description = "请选择图像文件夹路径";
                 if (ImageDirectoryDialog.ShowDialog() == DialogResult.OK)
@@ -1031,7 +1027,7 @@ namespace ZenviNo
                     if (camerbased.L_imageFiles.Count > 0)
                     {
                         HImage image = new HImage();
-                        HImageEX hImageEX = new HImageEX();
+                        HImageEX hImageEX;
                         try
                         {
                             image.ReadImage(camerbased.L_imageFiles[0]);
@@ -1042,8 +1038,7 @@ namespace ZenviNo
                                     image = image.Rgb1ToGray();
                             }
                             hImageEX = HImageEX.Instance(image.Clone());
-                            HTuple type = new HTuple();
-                            HOperatorSet.GetImageType(image, out type);
+                            HOperatorSet.GetImageType(image, out HTuple type);
                             if ((string)type == "byte")
                             {
                                 hImageEX.Format = Format.Mono;
@@ -1082,13 +1077,13 @@ namespace ZenviNo
         {
             try
             {
-                HOperatorSet.GenEmptyObj(out HObject OContent);
+                HObject OContent;
                 camerbased.currentImageIndex += 1;
                 if (camerbased.currentImageIndex > camerbased.L_imageFiles.Count - 1)
                 {
                     camerbased.currentImageIndex = 0;
                 }
-                HImageEX hImageEX = new HImageEX();
+                HImageEX hImageEX;
                 try
                 {
                     HOperatorSet.ReadImage(out OContent, camerbased.L_imageFiles[camerbased.currentImageIndex]);
@@ -1099,8 +1094,7 @@ namespace ZenviNo
                             HOperatorSet.Rgb1ToGray(OContent, out OContent);
                     }
                     hImageEX = HImageEX.Instance(OContent.Clone());
-                    HTuple type = new HTuple();
-                    HOperatorSet.GetImageType(OContent, out type);
+                    HOperatorSet.GetImageType(OContent, out HTuple type);
                     if ((string)type == "byte")
                     {
                         hImageEX.Format = Format.Mono;
@@ -1134,10 +1128,10 @@ namespace ZenviNo
         {
             try
             {
-                HOperatorSet.GenEmptyObj(out HObject OContent);
+                HObject OContent;
                 camerbased.currentImageIndex -= 1;
                 if (camerbased.currentImageIndex < 0) camerbased.currentImageIndex = camerbased.L_imageFiles.Count - 1;
-                HImageEX hImageEX = new HImageEX();
+                HImageEX hImageEX;
                 try
                 {
                     HOperatorSet.ReadImage(out OContent, camerbased.L_imageFiles[camerbased.currentImageIndex]);
@@ -1149,8 +1143,7 @@ namespace ZenviNo
                     }
 
                     hImageEX = HImageEX.Instance(OContent.Clone());
-                    HTuple type = new HTuple();
-                    HOperatorSet.GetImageType(OContent, out type);
+                    HOperatorSet.GetImageType(OContent, out HTuple type);
                     if ((string)type == "byte")
                     {
                         hImageEX.Format = Format.Mono;
