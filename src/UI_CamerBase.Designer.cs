@@ -48,7 +48,7 @@ namespace ZenviNo
             this.btn_selectImage = new System.Windows.Forms.Button();
             this.tbx_imageDirectoryPath = new System.Windows.Forms.TextBox();
             this.btn_selectDirectory = new System.Windows.Forms.Button();
-            this.btn_last = new System.Windows.Forms.Button();
+            this.btn_previous = new System.Windows.Forms.Button();
             this.btn_next = new System.Windows.Forms.Button();
             this.btn_run = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -205,12 +205,12 @@ namespace ZenviNo
             this.btn_selectDirectory.Text = "选择文件夹";
             this.btn_selectDirectory.Click += new System.EventHandler(this.btn_selectDirectory_Click);
             // 
-            // btn_last
+            // btn_previous
             // 
-            this.btn_last.Location = new System.Drawing.Point(506, 366);
-            this.btn_last.Size = new System.Drawing.Size(84, 28);
-            this.btn_last.Text = "上一张";
-            this.btn_last.Click += new System.EventHandler(this.btn_last_Click);
+            this.btn_previous.Location = new System.Drawing.Point(506, 366);
+            this.btn_previous.Size = new System.Drawing.Size(84, 28);
+            this.btn_previous.Text = "上一张";
+            this.btn_previous.Click += new System.EventHandler(this.btn_previous_Click);
             // 
             // btn_next
             // 
@@ -235,7 +235,7 @@ namespace ZenviNo
                 this.label4, this.num_GainTime, this.chk_SaveImage, this.chk_RGBToGray, this.chk_Copen3s,
                 this.label5, this.num_swidth, this.label6, this.num_sheight, this.chk_Distrocalibcheck,
                 this.tbx_Distorcalibmodel, this.tbx_imagePath, this.btn_selectImage, this.tbx_imageDirectoryPath,
-                this.btn_selectDirectory, this.btn_last, this.btn_next, this.btn_run });
+                this.btn_selectDirectory, this.btn_previous, this.btn_next, this.btn_run });
             this.Text = "采集图像";
             this.ResumeLayout(false);
             this.PerformLayout();
@@ -268,7 +268,7 @@ namespace ZenviNo
         private System.Windows.Forms.Button btn_selectImage;
         internal System.Windows.Forms.TextBox tbx_imageDirectoryPath;
         private System.Windows.Forms.Button btn_selectDirectory;
-        private System.Windows.Forms.Button btn_last;
+        private System.Windows.Forms.Button btn_previous;
         private System.Windows.Forms.Button btn_next;
         private System.Windows.Forms.Button btn_run;
     }

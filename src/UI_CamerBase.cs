@@ -74,7 +74,7 @@ namespace ZenviNo
 
         private void btn_selectDirectory_Click(object sender, EventArgs e) => camerBase.operatetool.SelectImageDirectory(camerBase);
 
-        private void btn_last_Click(object sender, EventArgs e) => camerBase.operatetool.PreviousImage(camerBase);
+        private void btn_previous_Click(object sender, EventArgs e) => camerBase.operatetool.PreviousImage(camerBase);
 
         private void btn_next_Click(object sender, EventArgs e) => camerBase.operatetool.NextImage(camerBase);
 
